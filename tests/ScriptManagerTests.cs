@@ -102,7 +102,7 @@ namespace GratGT_Scripts.Tests
             string strMessage = Compile(strCode, nLanguage);
 
             Assert.StartsWith("Compilation failed:", strMessage);
-            Assert.EndsWith("Referenced assemblies:\nSystem.dll\n" + typeof(IGratGTScript).Assembly.Location + "\n", strMessage);
+            Assert.EndsWith("Referenced assemblies:\n" + References + "\n", strMessage);
             Assert.Equal(strMessage, File.ReadAllText(OutputPath + ".log"));
             Assert.Equal(strCode, File.ReadAllText(OutputPath + strExtension));
         }
