@@ -151,7 +151,7 @@ namespace GratGT_Scripts
                 string strFilename = m_strScriptsBinariesPath;
 
                 // Open the assemby file name
-                System.IO.FileStream file = new System.IO.FileStream(strFilename, System.IO.FileMode.Open);
+                System.IO.FileStream file = new System.IO.FileStream(strFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                 // get the file length
                 int nLength = (int)file.Length;
@@ -162,11 +162,11 @@ namespace GratGT_Scripts
                 // read from file and store in buffer
                 file.Read(buffer, 0, nLength);
 
-                // create an assembly from the given buffer
-                System.Reflection.Assembly a = System.Reflection.Assembly.Load(buffer);
-
                 // close the file
                 file.Close();
+
+                // create an assembly from the given buffer
+                System.Reflection.Assembly a = System.Reflection.Assembly.Load(buffer);
 
                 // create a CGratGTScripts object
                 IGratGTScript scriptObj = (IGratGTScript)a.CreateInstance("GratGT_Scripts.CGratGTScripts");

@@ -86,7 +86,11 @@ namespace GratGT_Scripts.Tests
             Assert.Equal("", Compile(strCode, nLanguage));
 
             IScriptManager_Run runner = new ScriptManager_Run();
-            runner.ScriptsBinariesPath = OutputPath;
+            using (File.OpenRead(OutputPath))
+            {
+                // another reader lets the file be read only
+                runner.ScriptsBinariesPath = OutputPath;
+            }
 
             Assert.Equal(nBrutto, runner.Run(1000m, "Brutto"));
             Assert.Equal(nNetto, runner.Run(1000m, "Netto"));
