@@ -125,23 +125,23 @@ namespace GratGT_Scripts
                 CompilerParams.TreatWarningsAsErrors = false;
 
                 // Add assembly reference
-                string strTemp = "";
+                string strReferencedAssemblies = "";
                 // Empty entries, for example from a trailing "\n" or "\n\n", are skipped by the
                 // length check below; a null references string throws and is returned as the
                 // exception message.
-                string[] strRef = m_strScriptsReferencies.Split('\n');
-                for (int i = 0; i < strRef.Length; i++)
+                string[] strReferences = m_strScriptsReferencies.Split('\n');
+                for (int i = 0; i < strReferences.Length; i++)
                 {
-                    string strRef1 = strRef[i];
+                    string strReference = strReferences[i];
 
                     // add referrenced assembly
-                    if (strRef1.Length >= 1)
+                    if (strReference.Length >= 1)
                     {
-                        CompilerParams.ReferencedAssemblies.Add(strRef1);
+                        CompilerParams.ReferencedAssemblies.Add(strReference);
 
                         // Kept only so the failure log can list the references that were really
                         // passed to the compiler.
-                        strTemp += strRef1 + "\n";
+                        strReferencedAssemblies += strReference + "\n";
                     }
                 }
 
@@ -171,7 +171,7 @@ namespace GratGT_Scripts
                         strErrorMsg += "\n\n" + ce.ToString();
                     }
 
-                    strErrorMsg += "\n\n\nReferenced assemblies:\n" + strTemp;
+                    strErrorMsg += "\n\n\nReferenced assemblies:\n" + strReferencedAssemblies;
 
                     // FileMode.Create overwrites the log from any earlier failed compile of the
                     // same output path.
