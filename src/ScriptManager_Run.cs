@@ -76,9 +76,7 @@ namespace GratGT_Scripts
             }
 
             // Execute the script object
-            decimal ret = m_scriptObj.Run(ctx, bstrSkladnik);
-
-            return ret;
+            return m_scriptObj.Run(ctx, bstrSkladnik);
         }
         #endregion
 
@@ -147,11 +145,8 @@ namespace GratGT_Scripts
             // and leaves m_scriptObj null; callers detect it through the null check.
             try
             {
-                // set the assemby file name
-                string strFilename = m_strScriptsBinariesPath;
-
                 // Open the assemby file name
-                System.IO.FileStream file = new System.IO.FileStream(strFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                System.IO.FileStream file = new System.IO.FileStream(m_strScriptsBinariesPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                 // get the file length
                 int nLength = (int)file.Length;
@@ -169,10 +164,7 @@ namespace GratGT_Scripts
                 System.Reflection.Assembly a = System.Reflection.Assembly.Load(buffer);
 
                 // create a CGratGTScripts object
-                IGratGTScript scriptObj = (IGratGTScript)a.CreateInstance("GratGT_Scripts.CGratGTScripts");
-
-                // Set the script object
-                m_scriptObj = scriptObj;
+                m_scriptObj = (IGratGTScript)a.CreateInstance("GratGT_Scripts.CGratGTScripts");
 
 
             }
